@@ -91,11 +91,11 @@ public ResponseFlags ResponseFlag { get; protected set; }
 
         /// <summary>
         /// Moves and homing take the direction as a single sign character. Every value other than
-        /// POS maps to "-".
+        /// Positive maps to "-".
         /// </summary>
         private static string DirectionToSmdArgument(Direction direction)
         {
-            if (direction == Direction.POS)
+            if (direction == Direction.Positive)
             {
                 return "+";
             }
