@@ -35,11 +35,10 @@ namespace Valberio.Equipment.SMD3Api
                 int day = Convert.ToInt32(regMatch.Groups[2].Value);
                 BuildNumber = Convert.ToInt32(regMatch.Groups[3].Value);
 
-                // Day 366 is rejected even in leap years, and day 000 passes this test and becomes
-                // December 31 of the year before.
-                if (day > 365)
+                // Day 366 is taken only in a leap year, and day 000 is rejected.
+                if (day < 1 || day > (DateTime.IsLeapYear(year) ? 366 : 365))
                 {
-                    throw new ArgumentException("Day of year value > 365");
+                    throw new ArgumentException("Day of year value is not from 001 to the year's length (365, or 366 in a leap year)");
                 }
 
                 // The date is January 1 plus (day − 1), so day 1 is January 1.
@@ -53,9 +52,8 @@ namespace Valberio.Equipment.SMD3Api
 
         public override string ToString()
         {
-            // Year minus 2000 is not zero-padded, so years 2000–2009 give a single year digit and
-            // the result does not parse back.
-            return $"{Date.Year - 2000}{Date.DayOfYear:D3}.{BuildNumber}";
+            // Year minus 2000 is zero-padded to two digits, so the result parses back.
+            return $"{Date.Year - 2000:D2}{Date.DayOfYear:D3}.{BuildNumber}";
         }
     }
 }
