@@ -51,10 +51,10 @@ public sealed class SMD3Device : IDisposable
         ["PACT"] = (-8388608, 8388607, null, 0, null),
         ["PREL"] = (-8388608, 8388607, null, 0, null),
     };
-    static readonly double MoveLimit = 8388607;
+    const double MoveLimit = 8388607;
 
     Dictionary<string, string> settings = Starting();
-    Dictionary<string, string> stored;
+    Dictionary<string, string> stored = Starting();
     double position, relativeZero, from, target, speed;
     int sign;
     bool moving, endless, baking, emergencyStop;
@@ -75,7 +75,6 @@ public sealed class SMD3Device : IDisposable
     public SMD3Device(string name)
     {
         const int O_RDWR = 2, O_NOCTTY = 0x100;
-        stored = new Dictionary<string, string>(settings);
         master = posix_openpt(O_RDWR | O_NOCTTY);
         if (master < 0 || grantpt(master) != 0 || unlockpt(master) != 0)
         {
@@ -137,7 +136,7 @@ public sealed class SMD3Device : IDisposable
         {
             data = "ERR -2 " + e.Message;
         }
-        int status = (moving ? 0 : 0x40) | (settings["IDENT"] == "1" ? 0x10 : 0) | (baking ? 0x80 : 0) | (moving && endless ? 0x100 : 0);
+        int status = (moving ? 0 : 0x40) | (Number("IDENT") != 0 ? 0x10 : 0) | (baking ? 0x80 : 0) | (moving && endless ? 0x100 : 0);
         int error = emergencyStop ? 0x20 : 0;
         return $"{status:X4},{error:X4}" + (data == null ? "" : "," + data);
     }
