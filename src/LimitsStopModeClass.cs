@@ -77,9 +77,8 @@ namespace Valberio.Equipment.SMD3Api
                     throw new Exception(string.Join(",", messageSegments));
                 }
 
-                // The echo is parsed whole, so a reply with a parenthesised suffix fails to parse
-                // here.
-                if (Convert.ToInt32(messageSegments[0], CultureInfo.InvariantCulture) != (int)value)
+                // The echo is parsed up to any parenthesised suffix, as in Read.
+                if (Convert.ToInt32(messageSegments[0].Split('(')[0], CultureInfo.InvariantCulture) != (int)value)
                 {
                     throw new DataMissmatchException();
                 }

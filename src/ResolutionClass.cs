@@ -73,8 +73,8 @@ namespace Valberio.Equipment.SMD3Api
                     throw new Exception(string.Join(",", messageSegments));
                 }
 
-                // The echo is parsed whole and must equal the integer sent.
-                if (Convert.ToInt32(messageSegments[0], CultureInfo.InvariantCulture) != (int)value)
+                // The echo's leading integer, before any '(', must equal the integer sent.
+                if (Convert.ToInt32(messageSegments[0].Split('(')[0], CultureInfo.InvariantCulture) != (int)value)
                 {
                     throw new DataMissmatchException();
                 }

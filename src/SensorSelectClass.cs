@@ -74,8 +74,8 @@ namespace Valberio.Equipment.SMD3Api
                     throw new Exception(string.Join(",", messageSegments));
                 }
 
-                // The echo is parsed whole, so a parenthesised suffix would make the parse fail.
-                if (Convert.ToInt32(messageSegments[0], CultureInfo.InvariantCulture) != (int)value)
+                // The echo is parsed up to any parenthesised suffix, as in Read.
+                if (Convert.ToInt32(messageSegments[0].Split('(')[0], CultureInfo.InvariantCulture) != (int)value)
                 {
                     throw new DataMissmatchException();
                 }

@@ -50,7 +50,7 @@ namespace Valberio.Equipment.SMD3Api
                 if (found[0].Contains("ERR -1")) { throw new InvalidOperationException(string.Join(",", found)); }
                 if (found[0].Contains("ERR")) { throw new Exception(string.Join(",", found)); }
                 // An empty reply skips this echo check, as in the other writers.
-                if (Convert.ToInt32(found[0], CultureInfo.InvariantCulture) != (int)(value)) { throw new DataMissmatchException(); }
+                if (Convert.ToInt32(found[0].Split('(')[0], CultureInfo.InvariantCulture) != (int)(value)) { throw new DataMissmatchException(); }
             }
         }
         #endregion OPERATION

@@ -926,9 +926,8 @@ namespace Valberio.Equipment.SMD3Api
                     throw new Exception(String.Join(",", SendResult));
                 }
 
-                // The echo is parsed as a bare integer. An echo carrying the "(...)" suffix seen
-                // on reads would throw FormatException here.
-                if (Convert.ToInt32(SendResult[0], CultureInfo.InvariantCulture) != (int)value)
+                // The echo is parsed up to the "(...)" suffix seen on reads.
+                if (Convert.ToInt32(SendResult[0].Split('(')[0], CultureInfo.InvariantCulture) != (int)value)
                 {
                     throw new DataMissmatchException();
                 }
@@ -1268,7 +1267,7 @@ namespace Valberio.Equipment.SMD3Api
                     throw new Exception(String.Join(",", SendResult));
                 }
 
-                if (Convert.ToInt32(SendResult[0], CultureInfo.InvariantCulture) != (int)value)
+                if (Convert.ToInt32(SendResult[0].Split('(')[0], CultureInfo.InvariantCulture) != (int)value)
                 {
                     throw new DataMissmatchException();
                 }
@@ -1437,7 +1436,7 @@ namespace Valberio.Equipment.SMD3Api
                     throw new Exception(String.Join(",", SendResult));
                 }
 
-                if (Convert.ToInt32(SendResult[0], CultureInfo.InvariantCulture) != (int)value)
+                if (Convert.ToInt32(SendResult[0].Split('(')[0], CultureInfo.InvariantCulture) != (int)value)
                 {
                     throw new DataMissmatchException();
                 }
@@ -1604,7 +1603,7 @@ namespace Valberio.Equipment.SMD3Api
                     throw new Exception(String.Join(",", SendResult));
                 }
 
-                if (Convert.ToInt32(SendResult[0], CultureInfo.InvariantCulture) != (int)value)
+                if (Convert.ToInt32(SendResult[0].Split('(')[0], CultureInfo.InvariantCulture) != (int)value)
                 {
                     throw new DataMissmatchException();
                 }

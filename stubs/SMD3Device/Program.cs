@@ -188,9 +188,9 @@ public sealed class SMD3Device : IDisposable
             settings[mnemonic] = arg;
         }
         string answer = settings[mnemonic];
-        if (mnemonic == "MODE")
+        if (mnemonic is "MODE" or "RES" or "INTERP" or "F" or "JSMODE" or "TSEL" or "LP+" or "LP-" or "LSM")
         {
-            return answer + "(" + (Mode)int.Parse(answer, CultureInfo.InvariantCulture) + ")";
+            return answer + "(" + Enum.ToObject(value.Whole, int.Parse(answer, CultureInfo.InvariantCulture)) + ")";
         }
         return arg != null || value.Step == 0 ? answer : answer + "," + Real(mnemonic).ToString(CultureInfo.InvariantCulture);
     }
