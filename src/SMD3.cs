@@ -333,9 +333,14 @@ public ResponseFlags ResponseFlag { get; protected set; }
     /// </summary>
     public ResponseFlags Flags()
     {
-        actualPosition.Read();
-        local_flags = ResponseFlag;
-        return local_flags;
+        // The lock (re-entered by SendReceive) keeps other callers' replies out between the read
+        // and taking its flags.
+        lock (locker)
+        {
+            actualPosition.Read();
+            local_flags = ResponseFlag;
+            return local_flags;
+        }
     }
 
     public Freewheel Freewheel
@@ -1193,7 +1198,8 @@ public ResponseFlags ResponseFlag { get; protected set; }
     /// <summary>
     /// Sends "MNEMONIC[,arg,...]" and reads one line of reply in the form "status,error[,data...]"
     /// with hex status and error words. It returns only the data fields, and returns an empty array
-    /// when the reply has none. Any failure is retried once, and the second failure is rethrown.
+    /// when the reply has none. Any failure but a read timeout is retried once, and the second failure
+    /// is rethrown; a timed-out command is not sent again, since the device may have run it.
     /// </summary>
     protected virtual string[] SendReceive(string mnemonic, string[] arguments)
     {
@@ -1213,35 +1219,37 @@ public ResponseFlags ResponseFlag { get; protected set; }
                     tosend = mnemonic + "," + string.Join(",", arguments);
                 }
                 string[] rec = null;
-                // The write and the read are held under one lock so that concurrent callers cannot
-                // take each other's reply lines.
+                // The write, the read and the flag update are held under one lock so that
+                // concurrent callers cannot take each other's reply lines or flags. A late reply
+                // to a timed-out command is dropped before the next command is sent.
                 lock (locker)
                 {
+                    _serialPort.DiscardInBuffer();
                     _serialPort.WriteLine(tosend);
                     rec = _serialPort.ReadLine().Split(',');
+                    if (rec.Length < 2)
+                    {
+                        throw new InvalidDataException(string.Join(",", rec));
+                    }
+                    if (ResponseFlag == null)
+                    {
+                        ResponseFlag = new ResponseFlags();
+                    }
+                    // For example, "0010" parses to 16. A value above 0xFFFF is rejected because it
+                    // cannot fit the 16-bit flag enums.
+                    int value = Convert.ToInt32(rec[0], 16);
+                    if (value > 65535)
+                    {
+                        throw new InvalidDataException(string.Join(",", rec));
+                    }
+                    ResponseFlag.Status = (ResponseFlags.States)((UInt16)value);
+                    value = Convert.ToInt32(rec[1], 16);
+                    if (value > 65535)
+                    {
+                        throw new InvalidDataException(string.Join(",", rec));
+                    }
+                    ResponseFlag.Error = (ResponseFlags.Errors)((UInt16)value);
                 }
-                if (rec.Length < 2)
-                {
-                    throw new InvalidDataException(string.Join(",", rec));
-                }
-                if (ResponseFlag == null)
-                {
-                    ResponseFlag = new ResponseFlags();
-                }
-                // For example, "0010" parses to 16. A value above 0xFFFF is rejected because it
-                // cannot fit the 16-bit flag enums.
-                int value = Convert.ToInt32(rec[0], 16);
-                if (value > 65535)
-                {
-                    throw new InvalidDataException(string.Join(",", rec));
-                }
-                ResponseFlag.Status = (ResponseFlags.States)((UInt16)value);
-                value = Convert.ToInt32(rec[1], 16);
-                if (value > 65535)
-                {
-                    throw new InvalidDataException(string.Join(",", rec));
-                }
-                ResponseFlag.Error = (ResponseFlags.Errors)((UInt16)value);
                 s = new string[rec.Length - 2];
                 if (rec.Length > 2)
                 {
@@ -1251,7 +1259,7 @@ public ResponseFlags ResponseFlag { get; protected set; }
             }
             catch (Exception ex)
             {
-                if(i >= 1)
+                if(i >= 1 || ex is TimeoutException)
                 {
                     throw ex;
                 }

@@ -91,6 +91,9 @@ public sealed class SMD3Device : IDisposable
 
     public string SlavePath { get; }
 
+    /// <summary>Milliseconds by which the next reply is held back; a test sets it to answer after the driver's read timeout.</summary>
+    public int ReplyDelay;
+
     public void Dispose()
     {
         File.Delete(link);
@@ -109,6 +112,7 @@ public sealed class SMD3Device : IDisposable
                 if (c == '\n')
                 {
                     var reply = Encoding.ASCII.GetBytes(Reply(line.ToString().Trim()) + "\r\n");
+                    Thread.Sleep(Interlocked.Exchange(ref ReplyDelay, 0));
                     write(master, reply, reply.Length);
                     line.Clear();
                 }

@@ -8,13 +8,13 @@ using Xunit;
 /// </summary>
 public abstract class DeviceTest : IDisposable
 {
-    readonly SMD3Device device;
+    protected readonly SMD3Device Device;
     protected readonly SMD3 Smd3 = new SMD3();
 
     protected DeviceTest(string port)
     {
         Port = port;
-        device = new SMD3Device(port);
+        Device = new SMD3Device(port);
         Assert.True(Smd3.Connect(port));
     }
 
@@ -23,6 +23,6 @@ public abstract class DeviceTest : IDisposable
     public void Dispose()
     {
         Smd3.Disconnect();
-        device.Dispose();
+        Device.Dispose();
     }
 }

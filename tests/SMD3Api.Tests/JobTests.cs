@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.IO;
+using System.Threading;
 using System.Threading.Tasks;
 using Valberio.Equipment.SMD3Api;
 using Xunit;
@@ -176,6 +177,13 @@ public class MoveTests() : DeviceTest("COM18")
         Smd3.WaitUntilAtTargetPosition(1000);
         var e = Assert.Throws<AggregateException>(() => Smd3.MoveAbsolute(9000000));
         Assert.IsType<ArgumentOutOfRangeException>(e.InnerException);
+        // A reply later than the read timeout fails the move, and the move is not sent again.
+        Device.ReplyDelay = 2500;
+        e = Assert.Throws<AggregateException>(() => Smd3.MoveRelative(100));
+        Assert.IsType<TimeoutException>(e.InnerException);
+        Thread.Sleep(1000);
+        Smd3.WaitUntilAtTargetPosition(1000);
+        Assert.Equal(300, Smd3.ActualPosition);
     }
 }
 
