@@ -42,6 +42,10 @@ namespace Valberio.Equipment.SMD3Api
         public SMD3.ProfileItem Read()
         {
             var messageSegments = _SendReceive(Mnemonic, Array.Empty<string>());
+            if (messageSegments[0].Contains("ERR"))
+            {
+                throw new InvalidDataException(string.Join(",", messageSegments));
+            }
 
             // The reply must have at least two segments: user value first, real value second.
             microstepTransitionValues.User = double.Parse(messageSegments[0], CultureInfo.InvariantCulture);
