@@ -77,11 +77,6 @@ private StepInterpolationClass stepInterpolation;
 private StopFrequencyClass stopFrequency;
 private UseExternalEnableClass useExternalEnable;
 private ZeroWaitTimeClass zerowaitTime;
-/// <summary>
-/// Holds the snapshot handed out by Flags(). It is the same object as ResponseFlag, so later
-/// commands overwrite it in place.
-/// </summary>
-internal ResponseFlags local_flags;
 private readonly object locker;
 /// <summary>
 /// Replaced with a new object on every successful reply, from the first two hex fields of that
@@ -338,8 +333,7 @@ public ResponseFlags ResponseFlag { get; protected set; }
         lock (locker)
         {
             actualPosition.Read();
-            local_flags = ResponseFlag;
-            return local_flags;
+            return ResponseFlag;
         }
     }
 
@@ -859,7 +853,7 @@ public ResponseFlags ResponseFlag { get; protected set; }
             {
                 throw new ArgumentOutOfRangeException();
             }
-            var s = SendReceive(moveAbsolute.Mnemonic, new string[] { Convert.ToInt32(value, CultureInfo.InvariantCulture).ToString() });
+            var s = SendReceive(moveAbsolute.Mnemonic, new string[] { value.ToString() });
             // A non-empty reply is assumed to be an error. The wait only starts when the device
             // sends back no data fields, and in that case it has no timeout.
             if (0 < s.Length)
@@ -900,7 +894,7 @@ public ResponseFlags ResponseFlag { get; protected set; }
             {
                 throw new ArgumentOutOfRangeException();
             }
-            var s = SendReceive(moveRelative.Mnemonic, new string[] { Convert.ToInt32(value, CultureInfo.InvariantCulture).ToString() });
+            var s = SendReceive(moveRelative.Mnemonic, new string[] { value.ToString() });
             if (0 < s.Length)
             {
                 if (s[0].Contains("ERR -2"))
@@ -1238,17 +1232,17 @@ public ResponseFlags ResponseFlag { get; protected set; }
                     // For example, "0010" parses to 16. A value above 0xFFFF is rejected because it
                     // cannot fit the 16-bit flag enums.
                     int value = Convert.ToInt32(rec[0], 16);
-                    if (value > 65535)
+                    if (value > UInt16.MaxValue)
                     {
                         throw new InvalidDataException(string.Join(",", rec));
                     }
-                    ResponseFlag.Status = (ResponseFlags.States)((UInt16)value);
+                    ResponseFlag.Status = (ResponseFlags.States)value;
                     value = Convert.ToInt32(rec[1], 16);
-                    if (value > 65535)
+                    if (value > UInt16.MaxValue)
                     {
                         throw new InvalidDataException(string.Join(",", rec));
                     }
-                    ResponseFlag.Error = (ResponseFlags.Errors)((UInt16)value);
+                    ResponseFlag.Error = (ResponseFlags.Errors)value;
                 }
                 s = new string[rec.Length - 2];
                 if (rec.Length > 2)
