@@ -29,16 +29,13 @@ namespace Valberio.Equipment.SMD3Api
 
         public double Read()
         {
-            // The initial value is never returned; every path either assigns or throws.
-            var value = 0.0;
-
             var messageSegments = _SendReceive(Mnemonic, Array.Empty<string>());
             if (messageSegments[0].Contains("ERR"))
             {
                 throw new InvalidDataException(string.Join(",", messageSegments));
             }
 
-            value = Convert.ToDouble(messageSegments[0], CultureInfo.InvariantCulture);
+            var value = Convert.ToDouble(messageSegments[0], CultureInfo.InvariantCulture);
             // Readings outside -270 to 1260 throw rather than being clamped.
             if (value > MaximumValue || value < MinimumValue)
             {

@@ -31,15 +31,13 @@ namespace Valberio.Equipment.SMD3Api
 
         public double Read()
         {
-            var value = 0.0;
-
             var messageSegments = _SendReceive(Mnemonic, Array.Empty<string>());
             if (messageSegments[0].Contains("ERR"))
             {
                 throw new InvalidDataException(string.Join(",", messageSegments));
             }
 
-            value = Convert.ToDouble(messageSegments[0], CultureInfo.InvariantCulture);
+            var value = Convert.ToDouble(messageSegments[0], CultureInfo.InvariantCulture);
             if (value > MaximumValue || value < MinimumValue)
             {
                 throw new ArgumentOutOfRangeException(string.Join(",", messageSegments));

@@ -26,15 +26,13 @@ namespace Valberio.Equipment.SMD3Api
 
         public double Read()
         {
-            var value = 0.0;
-
             var messageSegments = _SendReceive(Mnemonic, Array.Empty<string>());
             if (messageSegments[0].Contains("ERR"))
             {
                 throw new InvalidDataException(string.Join(",", messageSegments));
             }
 
-            value = Convert.ToDouble(messageSegments[0], CultureInfo.InvariantCulture);
+            var value = Convert.ToDouble(messageSegments[0], CultureInfo.InvariantCulture);
             // A reading above 1.044 or below 0 throws rather than being clamped.
             if (value > MaximumValue || value < MinimumValue)
             {

@@ -27,13 +27,11 @@ namespace Valberio.Equipment.SMD3Api
         /// </summary>
         public bool Read()
         {
-            bool result;
             string[] found = _SendReceive(Mnemonic, new string[0]); // _Sendreceive method in SMD3
             if (found[0].Contains("ERR")) { throw new InvalidDataException(string.Join(",", found)); }
             // Any nonzero reply reads as true and 0 as false; a non-numeric reply throws during
             // conversion.
-            result = Convert.ToBoolean(Convert.ToInt32(found[0], CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
-            return result;
+            return Convert.ToBoolean(Convert.ToInt32(found[0], CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
         }
         /// <summary>
         /// External Enable in and out method. This method excutes processing for writing the external Enable in and out.

@@ -819,7 +819,6 @@ namespace Valberio.Equipment.SMD3Api
 
         public FirmwareVersion Read()
         {
-            FirmwareVersion result;
             var SendResult = _SendReceive(Mnemonic, new string[0]);
 
             if (SendResult[0].Contains("ERR"))
@@ -828,9 +827,7 @@ namespace Valberio.Equipment.SMD3Api
             }
 
             // Only the first reply element is passed on. Any further elements are ignored.
-            result = new FirmwareVersion(SendResult[0]);
-
-            return result;
+            return new FirmwareVersion(SendResult[0]);
         }
 
         public delegate string[] SendReceiveCallback(string mnemonic, string[] arguments);
@@ -1066,7 +1063,6 @@ namespace Valberio.Equipment.SMD3Api
 
         public bool Read()
         {
-            bool result;
             var SendResult = _SendReceive(Mnemonic, new string[0]);
 
             if (SendResult[0].Contains("ERR"))
@@ -1076,9 +1072,7 @@ namespace Valberio.Equipment.SMD3Api
 
             // Any nonzero integer reads as true. A non-integer reply such as "1.0" throws
             // FormatException.
-            result = Convert.ToBoolean(Convert.ToInt32(SendResult[0]));
-
-            return result;
+            return Convert.ToBoolean(Convert.ToInt32(SendResult[0]));
         }
 
         public void Write(bool value)
@@ -1143,7 +1137,6 @@ namespace Valberio.Equipment.SMD3Api
 
         public bool Read()
         {
-            bool result;
             var SendResult = _SendReceive(Mnemonic, new string[0]);
 
             if (SendResult[0].Contains("ERR"))
@@ -1151,9 +1144,7 @@ namespace Valberio.Equipment.SMD3Api
                 throw new InvalidDataException(String.Join(",", SendResult));
             }
 
-            result = Convert.ToBoolean(Convert.ToInt32(SendResult[0]));
-
-            return result;
+            return Convert.ToBoolean(Convert.ToInt32(SendResult[0]));
         }
 
         public void Write(bool value)
@@ -1314,7 +1305,6 @@ namespace Valberio.Equipment.SMD3Api
 
         public bool Read()
         {
-            bool result;
             var SendResult = _SendReceive(Mnemonic, new string[0]);
 
             if (SendResult[0].Contains("ERR"))
@@ -1322,9 +1312,7 @@ namespace Valberio.Equipment.SMD3Api
                 throw new InvalidDataException(String.Join(",", SendResult));
             }
 
-            result = Convert.ToBoolean(Convert.ToInt32(SendResult[0]));
-
-            return result;
+            return Convert.ToBoolean(Convert.ToInt32(SendResult[0]));
         }
 
         public void Write(bool value)
@@ -1484,7 +1472,6 @@ namespace Valberio.Equipment.SMD3Api
 
         public bool Read()
         {
-            bool result;
             var SendResult = _SendReceive(Mnemonic, new string[0]);
 
             if (SendResult[0].Contains("ERR"))
@@ -1492,9 +1479,7 @@ namespace Valberio.Equipment.SMD3Api
                 throw new InvalidDataException(String.Join(",", SendResult));
             }
 
-            result = Convert.ToBoolean(Convert.ToInt32(SendResult[0]));
-
-            return result;
+            return Convert.ToBoolean(Convert.ToInt32(SendResult[0]));
         }
 
         public void Write(bool value)
@@ -1650,7 +1635,6 @@ namespace Valberio.Equipment.SMD3Api
 
         public bool Read()
         {
-            bool result;
             var SendResult = _SendReceive(Mnemonic, new string[0]);
 
             if (SendResult[0].Contains("ERR"))
@@ -1660,9 +1644,7 @@ namespace Valberio.Equipment.SMD3Api
 
             // Any nonzero integer maps to true. The culture argument passed to ToBoolean does not
             // change an integer conversion.
-            result = Convert.ToBoolean(Convert.ToInt32(SendResult[0], CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
-
-            return result;
+            return Convert.ToBoolean(Convert.ToInt32(SendResult[0], CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
         }
 
         public void Write(bool value)
