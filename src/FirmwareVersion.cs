@@ -46,7 +46,7 @@ namespace Valberio.Equipment.SMD3Api
             }
             else
             {
-                throw new ArgumentException(@"Firmware version does not match regex '(\d{2})(\d{3})(?:.)(\d+)'");
+                throw new ArgumentException($"Firmware version does not match regex '{exp}'");
             }
         }
 

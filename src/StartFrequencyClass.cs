@@ -33,7 +33,7 @@ namespace Valberio.Equipment.SMD3Api
         {
             get
             {
-                return 0f;
+                return 0.0;
             }
         }
 
@@ -41,7 +41,7 @@ namespace Valberio.Equipment.SMD3Api
         {
             get
             {
-                return 15000f;
+                return 15000.0;
             }
         }
 
@@ -49,7 +49,7 @@ namespace Valberio.Equipment.SMD3Api
         {
             get
             {
-                return 0f;
+                return 0.0;
             }
         }
 
